@@ -92,7 +92,8 @@ public class CarScene
         RopePoints = new List<Transform>();
         for (int i = 0; i < 3; i++)
         {
-            RopePoints.Add(Child(rope, "RopePoint" + i, new Vector3(0, 0.3f * i, 0)).transform);
+            // Under the car's root, not the moving body, so only the simulation moves them.
+            RopePoints.Add(Child(Root, "RopePoint" + i, new Vector3(-0.4f, 1 + 0.3f * i, -0.5f)).transform);
         }
         var verlet = rope.AddComponent<AntennaVerlet>();
         Set(verlet, "_points", RopePoints);

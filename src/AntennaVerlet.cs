@@ -12,10 +12,7 @@ public class AntennaVerlet : MonoBehaviour
 		public Vector3 CurrentPos;
 		public Vector3 OldPos;
 
-		/// <summary>
-		/// The input is a Vector2, so any z coordinate passed in is dropped.
-		/// </summary>
-		public Segment(Vector2 pos)
+		public Segment(Vector3 pos)
 		{
 			CurrentPos = pos;
 			OldPos = pos;
@@ -54,6 +51,11 @@ public class AntennaVerlet : MonoBehaviour
 		{
 			ApplyConstraints();
 		}
+
+		for (int i = 0; i < _numberOfSegments; i++)
+		{
+			_points[i].position = _segments[i].CurrentPos;
+		}
 	}
 
 	void Simulate()
@@ -78,7 +80,7 @@ public class AntennaVerlet : MonoBehaviour
 		firstSeg.CurrentPos = _rootPoint.position;
 		_segments[0] = firstSeg;
 
-		for (int i = 1; i < _numberOfSegments - 1; i++)
+		for (int i = 0; i < _numberOfSegments - 1; i++)
 		{
 			Segment s0 = _segments[i];
 			Segment s1 = _segments[i + 1];
@@ -93,7 +95,7 @@ public class AntennaVerlet : MonoBehaviour
 			}
 			else
 			{
-				s1.CurrentPos = dir;
+				s1.CurrentPos += dir;
 			}
 			
 

@@ -30,16 +30,8 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
 
-        public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
         public static implicit operator Num.Vector3(Vector3 v) => new(v.x, v.y, v.z);
         public static implicit operator Vector3(Num.Vector3 v) => new(v.X, v.Y, v.Z);
-    }
-
-    public struct Vector2
-    {
-        public float x, y;
-
-        public static implicit operator Vector2(Vector3 v) => new() { x = v.x, y = v.y };
     }
 
     public static class Mathf
