@@ -26,8 +26,8 @@ public class CarScene
     public readonly SO_Jump Jump = new();
     public readonly SO_Drift Drift = new();
     public readonly SO_Boost Boost = new();
-    public readonly Transform AntennaTop, RopeRoot;
-    public readonly List<Transform> RopePoints;
+    public readonly Transform RopeRoot;
+    public readonly List<Transform> AntennaSegments = new(), RopePoints = new();
     readonly Vector3 _antennaTopStart;
 
     public CarScene()
@@ -76,20 +76,17 @@ public class CarScene
         Set(gauge, "_canvasToggler", Player(gauge.gameObject, "CanvasToggler"));
 
         var antenna = Child(body, "Antenna", new Vector3(0.4f, 0.5f, -0.5f));
-        var segments = new List<Transform>();
         for (int i = 1; i <= 3; i++)
         {
-            segments.Add(Child(antenna, "Segment" + i, new Vector3(0, 0.25f * i, 0)).transform);
+            AntennaSegments.Add(Child(antenna, "Segment" + i, new Vector3(0, 0.25f * i, 0)).transform);
         }
-        AntennaTop = segments[2];
-        _antennaTopStart = AntennaTop.localPosition;
+        _antennaTopStart = AntennaSegments[^1].localPosition;
         var sway = antenna.AddComponent<AntennaController>();
         Set(sway, "_root", antenna.transform);
-        Set(sway, "_antennas", segments);
+        Set(sway, "_antennas", AntennaSegments);
 
         var rope = Child(body, "RopeAntenna", new Vector3(-0.4f, 0.5f, -0.5f));
         RopeRoot = Child(rope, "RopeRoot", Vector3.zero).transform;
-        RopePoints = new List<Transform>();
         for (int i = 0; i < 3; i++)
         {
             // Under the car's root, not the moving body, so only the simulation moves them.
@@ -123,7 +120,7 @@ public class CarScene
     /// <summary>
     /// How far the swaying antenna's top segment has moved sideways from where it started.
     /// </summary>
-    public float AntennaSway => Vector3.Scale(AntennaTop.localPosition - _antennaTopStart, new Vector3(1, 0, 1)).magnitude;
+    public float AntennaSway => Vector3.Scale(AntennaSegments[^1].localPosition - _antennaTopStart, new Vector3(1, 0, 1)).magnitude;
 
     public float FlatSpeed => Vector3.Scale(Sphere.linearVelocity, new Vector3(1, 0, 1)).magnitude;
 
