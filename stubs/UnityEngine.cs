@@ -2,7 +2,6 @@
 // player loop, coroutines, input, a flat ground and a sphere's physics. Only what src/, example/
 // and tests/ call; Host is the stand-in-only entry through which the host part runs frames.
 using System.Collections;
-using System.Numerics;
 using System.Reflection;
 using Num = System.Numerics;
 
