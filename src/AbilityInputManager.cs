@@ -19,14 +19,14 @@ public class AbilityInputManager : MonoBehaviour
 
     void Update()
     {
-        // While input is locked nothing starts or cancels, so a button released during the lock
-        // never reaches CancelAbility.
-        if (!LevelManager.Instance.InputAllowed) return;
+        // While input is locked nothing starts, but a release still cancels so a held ability
+        // does not outlast its button.
+        var inputAllowed = LevelManager.Instance.InputAllowed;
         if (ability1 != null)
         {
             // Press starts and release cancels; abilities that need a hold (drift, jump charge)
             // depend on receiving both.
-            if (Input.GetButtonDown("Special1"))
+            if (inputAllowed && Input.GetButtonDown("Special1"))
             {
                 ability1.StartAbility();
             }
@@ -41,7 +41,7 @@ public class AbilityInputManager : MonoBehaviour
         }
         if (ability2 != null)
         {
-            if (Input.GetButtonDown("Special2"))
+            if (inputAllowed && Input.GetButtonDown("Special2"))
             {
                 ability2.StartAbility();
             }
@@ -53,7 +53,7 @@ public class AbilityInputManager : MonoBehaviour
         if (ability3 != null)
         {
             // The third slot reads the key directly rather than a named button.
-            if (Input.GetKeyDown(KeyCode.LeftControl))
+            if (inputAllowed && Input.GetKeyDown(KeyCode.LeftControl))
             {
                 Debug.Log("Ability 3 pressed");
                 ability3.StartAbility();

@@ -39,7 +39,9 @@ public class AntennaController : MonoBehaviour
 
 	void UpdateRootVelocity()
 	{
-		// Velocity from position change per frame; a zero deltaTime would divide by zero.
+		// Velocity from position change per frame; a paused frame (zero deltaTime) keeps the last
+		// one rather than divide by zero.
+		if (Time.deltaTime == 0f) return;
 		Vector3 worldVelocity = (_root.position - _lastRootWorldPos) / Time.deltaTime;
 		// Local space makes the bend follow the car's orientation rather than world axes.
 		_rootLocalVelocity = _root.InverseTransformDirection(worldVelocity);

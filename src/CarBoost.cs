@@ -55,11 +55,11 @@ public class CarBoost : MonoBehaviour, ICarAbility
         rb.AddForce(_carController.transform.forward.normalized * data.InitialBoost * rb.mass, ForceMode.Impulse);
 
         float boostedTime = 0;
-        // Runs once per rendered frame; Acceleration mode ignores mass, so the push is frame-rate
-        // dependent in total.
+        // Runs once per rendered frame while each push counts as one physics step, so it is
+        // scaled by the frame's share of a step to give the same total at any frame rate.
         while (boostedTime < data.ContinousBoostDuration)
         {
-            rb.AddForce(_carController.MeshTransform().transform.forward.normalized * data.ContinousBoostStrength, ForceMode.Acceleration);
+            rb.AddForce(_carController.MeshTransform().transform.forward.normalized * data.ContinousBoostStrength * Time.deltaTime / Time.fixedDeltaTime, ForceMode.Acceleration);
             boostedTime += Time.deltaTime;
             yield return null;
         }

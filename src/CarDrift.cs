@@ -68,7 +68,7 @@ public class CarDrift : MonoBehaviour, ICarAbility
                 Debug.Log("Starting drift");
                 // Direction is locked at start; later input only adjusts steer power and charge
                 // rate.
-                _driftDirection = Input.GetAxis("Horizontal") > 0 ? 1 : -1;
+                _driftDirection = Input.GetAxisRaw("Horizontal") > 0 ? 1 : -1;
                 _drifting = true;
                 _feedbackManager.DriftStart();
                 _carController.HasControl = false;
@@ -91,6 +91,7 @@ public class CarDrift : MonoBehaviour, ICarAbility
         {
             _driftCharge = 0;
             CancelAbility();
+            return;
         }
         var signsMatch = Mathf.Sign(Input.GetAxisRaw("Horizontal")) == Mathf.Sign(_driftDirection);
         var newInput = Input.GetAxisRaw("Horizontal") != 0;

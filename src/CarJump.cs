@@ -55,10 +55,9 @@ public class CarJump : MonoBehaviour, ICarAbility
         if (_charging)
         {
             _currentChargeTime += Time.deltaTime;
-            // The curve input is a 0..1 lerp parameter clamped to 1, so with _maxChargeTime above
-            // 1 the curve reaches its end before the charge time runs out.
+            // The curve input is the charge time as a 0..1 fraction of _maxChargeTime.
             _currentCharge = Mathf.Lerp(data._minChargeStrength, data._maxChargeStrength,
-            data._chargeCurve.Evaluate(Mathf.Lerp(0, data._maxChargeTime, _currentChargeTime)));
+            data._chargeCurve.Evaluate(_currentChargeTime / data._maxChargeTime));
 
             if (_currentChargeTime >= data._maxChargeTime)
             {

@@ -105,6 +105,20 @@ public class JobTests : SceneTest
     }
 
     [Fact]
+    public void Boost_push_is_the_same_at_any_frame_rate()
+    {
+        DriveToSpeed();
+        Tap("LeftControl");
+        Scene.Wait(1.5f);
+        var speed = Scene.FlatSpeed;
+        for (int frame = 0; frame < 240; frame++)
+        {
+            Host.Step(1 / 240f);
+        }
+        Assert.InRange(Scene.FlatSpeed, speed * 0.97f, speed * 1.03f);
+    }
+
+    [Fact]
     public void Drift_takes_over_steering_and_a_long_one_boosts()
     {
         DriveToSpeed();
@@ -133,10 +147,14 @@ public class JobTests : SceneTest
     [Fact]
     public void Charged_jump_throws_the_car_up_and_it_lands()
     {
+        Scene.Jump._maxChargeTime = 2;
         Scene.Wait(0.1f);
         Press("Special1");
-        Scene.Wait(0.5f);
+        // Half the charge time is half way along the linear curve: 1 + 4 × 0.5 = 3, thrown up at
+        // 3 × 20 / 4 = 15.
+        Scene.Wait(1);
         Release("Special1");
+        Assert.InRange(Scene.Sphere.linearVelocity.y, 14, 16.5f);
         Scene.Wait(0.2f);
         Assert.True(Scene.Sphere.position.y > 2 && !Scene.Car.Grounded);
         Scene.Wait(4);
@@ -177,6 +195,8 @@ public class JobTests : SceneTest
             Scene.Sphere.linearVelocity = new Vector3(30, 0, 0);
             Host.Step(Time.fixedDeltaTime);
         }
+        // A paused frame (time scale 0) leaves the bend as it is.
+        Host.Step(0);
         var previous = Vector3.zero;
         for (int i = 0; i < Scene.AntennaSegments.Count; i++)
         {

@@ -27,13 +27,13 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
-    public void Locked_input_gives_no_throttle_and_no_ability_starts_or_cancels()
+    public void Locked_input_gives_no_throttle_and_no_ability_starts_but_a_release_cancels()
     {
         Scene.Wait(0.1f);
         Press("Special1");
         Scene.Level.InputAllowed = false;
         Release("Special1");
-        Assert.Empty(Scene.Jump.e_jumpPerformed.Posts);
+        Assert.Single(Scene.Jump.e_jumpPerformed.Posts);
 
         Input.SetAxis("Vertical", 1);
         Input.SetAxis("Horizontal", 1);
